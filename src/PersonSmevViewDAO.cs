@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Transactions;
 using IS.GTNExpert.Core.Data.Domain.NSI.Person.Views;
-using IS.GTNExpert.Platform.Core.Data.Domain.Administration;
 using IS.GTNExpert.Platform.DAL.Common;
 using IS.GTNExpert.Platform.Common;
 using System;

@@ -14,10 +14,8 @@ using IS.GTNExpert.Platform.Core.Data;
 
 namespace IS.GTNExpert.DAL.SMEV
 {
-    public class SMEVAgent
+    public partial class SMEVAgent
     {
-        private string _nameEndPoint;
-        public string Thumbprint { get; set; }
 
         #region NewVersion 
 

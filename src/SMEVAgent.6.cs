@@ -21,11 +21,10 @@ namespace IS.GTNExpert.DAL.SMEV
     /// <summary>
     /// Сервис СМЭВ
     /// </summary>
-    public class SMEVAgent
+    public partial class SMEVAgent
     {
         #region SMEV link
 
-        private string _errorMessage;
         /// <summary>
         /// The endpoint configuration name is picked once per agent instance from the OldAddress
         /// setting. A matching client endpoint with this name must exist in the config file.

@@ -17,7 +17,6 @@ using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Core.Data.Consts.AR;
 using IS.GTNExpert.Core.Data.Consts.NSI;
 using IS.GTNExpert.Core.Data.FSSPService;
-using IS.GTNExpert.DAL.Common.UserGroupService;
 using IS.GTNExpert.Platform.Common;
 using IS.GTNExpert.Platform.Core.Data;
 using IS.GTNExpert.Platform.DAL.Common;
@@ -178,6 +177,17 @@ namespace IS.GTNExpert.DAL.SMEV
     }
 
 
+
+    /// <summary>MIME-типы файлов документа по расширению без точки</summary>
+    private static readonly Dictionary<string, string> mimeTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+    {
+      { "pdf", "application/pdf" }, { "xml", "application/xml" }, { "zip", "application/zip" }, { "txt", "text/plain" },
+      { "doc", "application/msword" }, { "docx", "application/vnd.openxmlformats-officedocument.wordprocessingml.document" },
+      { "xls", "application/vnd.ms-excel" }, { "xlsx", "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet" },
+      { "rtf", "application/rtf" }, { "odt", "application/vnd.oasis.opendocument.text" }, { "jpg", "image/jpeg" },
+      { "jpeg", "image/jpeg" }, { "png", "image/png" }, { "tif", "image/tiff" }, { "tiff", "image/tiff" },
+      { "sig", "application/octet-stream" }
+    };
 
     /// <summary>Получить файл со статусом документа</summary>
     public byte[] GetDocumentByStatus(EPGUStatementStatusFile file, bool isSgn, out string requestCode)

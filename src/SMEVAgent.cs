@@ -49,7 +49,6 @@ namespace IS.GTNExpert.DAL.SMEV
 
         private string _errorMessage = "Запрос не выполнен.";
 
-        private string _nameEndPoint = "BasicHttpBinding_ISMEVService";
 
         
 

@@ -9,16 +9,12 @@ using IS.GTNExpert.Core.Data;
 using IS.GTNExpert.Core.Data.Consts;
 using IS.GTNExpert.Core.Data.Consts.SMEV;
 using IS.GTNExpert.Core.Data.Domain.SMEV;
-using IS.GTNExpert.Core.MethodsEx;
-using IS.GTNExpert.Core.Services.SMEV;
-using IS.GTNExpert.Core.Services.SOAP;
 using IS.GTNExpert.DAL.AdministrativeViolation;
 using IS.GTNExpert.DAL.Common;
 using IS.GTNExpert.DAL.NSI;
 using IS.GTNExpert.Platform.Common;
 using IS.GTNExpert.Platform.Core.Data;
 using IS.GTNExpert.Platform.DAL.Common;
-using IS.GTNExpert.Core.Services.GISGMP.Фонд;
 
 
 namespace IS.GTNExpert.DAL.SMEV

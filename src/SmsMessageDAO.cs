@@ -1,14 +1,10 @@
-using IS.GTNExpert.Core.Data.Exceptions;
 using IS.GTNExpert.Core.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using IS.GTNExpert.Platform.Common;
 using IS.GTNExpert.Core.Data.Consts;
-using IS.GTNExpert.Core.Data.Consts.DB.AdministrativeViolation;
-using IS.GTNExpert.Core.Data.Filters;
 using IS.GTNExpert.Platform.DAL.Common;
-using IS.GTNExpert.Core.Data.Helpers;
 using System.Transactions;
 using IS.GTNExpert.Core.Data.Consts.Sms;
 

@@ -1,0 +1,10 @@
+namespace IS.GTNExpert.Core.Common
+{
+    /// <summary>
+    /// Коды регионов
+    /// </summary>
+    public enum RG : byte
+    {
+        Krasnoyarsk = 24
+    }
+}

@@ -1,0 +1,8 @@
+namespace IS.GTNExpert.Core.Data
+{
+    /// <summary>Услуга каталога ГИС ГМП</summary>
+    public class GISGMPServiceCatalog
+    {
+        public long Id { get; set; }
+    }
+}
