@@ -162,7 +162,7 @@ namespace IS.GTNExpert.DAL.SMEV
 
 
                         decimal version = 0;
-                        if (!string.IsNullOrWhiteSpace(gisGmpInfo.ServiceVersion) && decimal.TryParse(gisGmpInfo.ServiceVersion.Replace(".", ","), out version))
+                        if (!string.IsNullOrWhiteSpace(gisGmpInfo.ServiceVersion) && decimal.TryParse(gisGmpInfo.ServiceVersion.Replace(".", ","), NumberStyles.Any, new CultureInfo("fr-FR"), out version))
                         {
                             Current.VersionSMEVService = version;
                         }

@@ -27,7 +27,8 @@ namespace Stubs
         public static string CreateFromConfig(string connectionName = "GTNExpertContext")
         {
             var source = new SQLiteConnectionStringBuilder(ConfigurationManager.ConnectionStrings[connectionName].ConnectionString).DataSource;
-            var path = Path.GetFullPath(source.Replace("|DataDirectory|", AppDomain.CurrentDomain.BaseDirectory));
+            var directory = AppDomain.CurrentDomain.GetData("DataDirectory") as string ?? AppDomain.CurrentDomain.BaseDirectory;
+            var path = Path.GetFullPath(source.Replace("|DataDirectory|", directory + Path.DirectorySeparatorChar));
             Create(path);
             return path;
         }

@@ -6,8 +6,8 @@ using System.Text.RegularExpressions;
 namespace Stubs
 {
     /// <summary>
-    /// Rewrites what SQLite reads differently: ISNULL, the string "+" after LIKE, the table-valued
-    /// function fnGetLastSMEVResult and T-SQL paging. Registered in the host's entityFramework/interceptors.
+    /// Rewrites what SQLite reads differently: ISNULL, the string "+" after LIKE and the
+    /// table-valued function fnGetLastSMEVResult. Registered in the host's entityFramework/interceptors.
     /// </summary>
     public class TSqlInterceptor : DbCommandInterceptor
     {
@@ -15,7 +15,6 @@ namespace Stubs
         static readonly Regex IsNull = new Regex(@"\bISNULL(?=\s*\()", Opt);
         static readonly Regex LikeConcat = new Regex(@"(\bLIKE\s+[@:$]?\w+\s*)\+(\s*')", Opt);
         static readonly Regex LastResult = new Regex(@"\bfnGetLastSMEVResult\s*\(\s*([^,()]+?)\s*,\s*([^,()]+?)\s*,\s*([^,()]+?)\s*\)", Opt);
-        static readonly Regex Fetch = new Regex(@"\bOFFSET\s+(\S+)\s+ROWS?\s+FETCH\s+(?:NEXT|FIRST)\s+(\S+)\s+ROWS?\s+ONLY\b", Opt);
 
         // Per person, the latest question of the period [b, c] for inspectorate a (null a = all).
         const string LastResultSql = "(SELECT v.* FROM vwLastSMEVResult v WHERE v.Id = (SELECT l.Id FROM vwLastSMEVResult l " +
@@ -28,8 +27,7 @@ namespace Stubs
             if (string.IsNullOrEmpty(sql)) return sql;
             sql = IsNull.Replace(sql, "IFNULL");
             sql = LikeConcat.Replace(sql, "$1||$2");
-            sql = LastResult.Replace(sql, LastResultSql);
-            return Fetch.Replace(sql, "LIMIT $2 OFFSET $1");
+            return LastResult.Replace(sql, LastResultSql);
         }
 
         static void Adapt(DbCommand command) => command.CommandText = Rewrite(command.CommandText);

@@ -24,10 +24,32 @@ static void last_rows_affected(sqlite3_context *ctx, int argc, sqlite3_value **a
     sqlite3_result_int(ctx, sqlite3_changes(sqlite3_context_db_handle(ctx)));
 }
 
+/* charindex(needle, haystack[, start]): 1-based character position of needle, 0 if absent.
+   The EF6 provider writes it for string.Contains and IndexOf. */
+static void charindex(sqlite3_context *ctx, int argc, sqlite3_value **argv)
+{
+    const char *needle = (const char *)sqlite3_value_text(argv[0]), *hay = (const char *)sqlite3_value_text(argv[1]);
+    int start = argc > 2 ? sqlite3_value_int(argv[2]) : 1, pos;
+    size_t n;
+    if (!needle || !hay) { sqlite3_result_null(ctx); return; }
+    n = strlen(needle);
+    for (pos = 1; ; pos++)
+    {
+        if (pos >= start && strncmp(hay, needle, n) == 0) { sqlite3_result_int(ctx, pos); return; }
+        if (!*hay) break;
+        do hay++; while ((*hay & 0xC0) == 0x80);
+    }
+    sqlite3_result_int(ctx, 0);
+}
+
 static int opened(int rc, sqlite3 **ppdb, int extFuncs)
 {
     if (rc == SQLITE_OK && ppdb && *ppdb && extFuncs)
+    {
         rc = sqlite3_create_function(*ppdb, "last_rows_affected", 0, SQLITE_UTF8, 0, last_rows_affected, 0, 0);
+        if (rc == SQLITE_OK) rc = sqlite3_create_function(*ppdb, "charindex", 2, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, charindex, 0, 0);
+        if (rc == SQLITE_OK) rc = sqlite3_create_function(*ppdb, "charindex", 3, SQLITE_UTF8 | SQLITE_DETERMINISTIC, 0, charindex, 0, 0);
+    }
     return rc;
 }
 

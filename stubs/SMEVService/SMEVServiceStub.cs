@@ -10,7 +10,7 @@ using IS.GTNExpert.DAL.Common.SMEVServiceReference;
 using IS.GTNExpert.DAL.SMEV;
 using IS.GTNExpert.Platform.DAL.Common.SMEVServiceReference;
 
-namespace IS.GTNExpert.Stubs
+namespace Stubs
 {
     [ServiceBehavior(IncludeExceptionDetailInFaults = true, InstanceContextMode = InstanceContextMode.PerCall, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public partial class SMEVServiceStub : ISMEVService

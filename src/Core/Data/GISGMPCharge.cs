@@ -7,6 +7,7 @@ namespace IS.GTNExpert.Core.Data
     {
         public long Id { get; set; }
         public string PguId { get; set; }
+        public string SupplierBillID { get; set; }
         public bool IsSended { get; set; }
         public string PackageId { get; set; }
         public DateTime? PackageDate { get; set; }

@@ -4,5 +4,7 @@ namespace IS.GTNExpert.Core.Data
     public class GISGMPServiceCatalog
     {
         public long Id { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
     }
 }
