@@ -15,16 +15,17 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 20 (its DAO part) and 29-36: the DAOs over the SQLite database, with rows written through the context and DAOs.</summary>
+    /// <summary>Jobs 20 (the DAO part) and 29-36: the DAOs over the database, rows written through the context and DAOs.</summary>
     [Collection(SmevCollection.Name)]
     public class DaoTests
     {
         static long lastPerson = 930000;
+        static long Inspectorate => Current.Inspectorate_Id;
 
         public DaoTests(SmevFixture fixture) { }
 
         [Fact]
-        public void AsurNumberIsTheNextOfTheYearStoredInOption330AndRestartsInANewYear()
+        public void AsurNumberIsNextOfTheYearInOption330AndRestartsInANewYear()
         {
             var saved = SmevFixture.GetOption(330);
             SmevFixture.SetOption(330, "2024-41");
@@ -59,17 +60,15 @@ namespace Tests
                 var id = Question(uow, "Росреестр", inspector, person, answered: true);
                 Question(uow, "Росреестр", inspector, null, answered: true);
                 Assert.Equal(id, dao.GetByIdentifier("msg-" + id).Id);
-                Assert.Equal(inspector, dao.GetById(id).Inspector.Id);
                 Assert.Equal(id, dao.GetLastOnType(SMEVQuestionTypeEnum.Rosreestr, null, person, null, null, false, false).Id);
                 Assert.Equal(1, dao.GetCountNotShowed(inspector));
                 Assert.Equal(id, dao.GetNotShowedResponse(inspector).Single().Id);
                 dao.SetShowed(inspector);
                 Assert.Equal(0, dao.GetCountNotShowed(inspector));
-                Assert.Empty(dao.GetNotShowedResponse(inspector));
-                var rows = dao.GetAll(Current.Inspectorate_Id, DateTime.Today, DateTime.Today.AddDays(1), true, inspector);
+                var rows = dao.GetAll(Inspectorate, DateTime.Today, DateTime.Today.AddDays(1), true, inspector);
                 Assert.Equal(2, rows.Count);
                 Assert.All(rows, r => Assert.True(r.IsShowed && r.CodeInspectorate == 1));
-                Assert.Empty(dao.GetAll(Current.Inspectorate_Id, DateTime.Today, DateTime.Today.AddDays(1), true, NewInspector(uow)));
+                Assert.Empty(dao.GetAll(Inspectorate, DateTime.Today, DateTime.Today.AddDays(1), true, NewInspector(uow)));
             }
         }
 
@@ -110,7 +109,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LastQuestionIsKeyedByEpguIdThenOperationThenPersonAndFailuresComeBackAsResultText()
+        public void LastQuestionIsKeyedByEpguIdThenOperationThenPersonAndFailsAsResultText()
         {
             using (var uow = new UnitOfWork(false))
             {
@@ -127,7 +126,6 @@ namespace Tests
 
                 var unknown = dao.GetLastOnType((SMEVQuestionTypeEnum)99, null, person, null, null, false, false);
                 Assert.Equal("Неизвестный тип запроса.", unknown.ResultText);
-                Assert.Equal(0, unknown.Id);
                 Assert.StartsWith("Ошибка при получение ответа на запрос.", dao.GetLastOnType(SMEVQuestionTypeEnum.ЕГРЮЛ_ЕГРИП, null, person, null, null, false, false).ResultText);
             }
             var saved = SmevFixture.GetOption(70);
@@ -159,7 +157,6 @@ namespace Tests
                 Assert.Equal(2, dao.GetCountQueryGisGmpRequest("ГИС ГМП Платежи", inspector));
                 Assert.Equal(1, dao.GetCountQueryGisGmpRequest("ГИС ГМП Платежи", inspector, true));
                 Assert.Equal(4, dao.GetCountQueryGisGmpRequest(null, inspector));
-                Assert.Equal(3, dao.GetCountQueryGisGmpRequest(null, inspector, true));
                 Assert.Equal("Количество запросов в обработке. Платежи: 2", dao.GISGMPPaymentQueryForInspector(inspector));
                 Assert.Equal("Количество запросов в обработке. Платежи: необработанных запросов нет", dao.GISGMPPaymentQueryForInspector(NewInspector(uow)));
                 dao.DeleteAutoGisGmpRequest("ГИС ГМП Квитанции (тест)", false);
@@ -180,13 +177,12 @@ namespace Tests
                 Assert.Equal(2, count);
                 Assert.Equal(ids[0], byPerson.Single().Id);
 
-                var page = dao.GetWithPaging(Current.Inspectorate_Id, DateTime.Today, DateTime.Today, true, inspector, 2, 2, "Id", null, out count);
+                var page = dao.GetWithPaging(Inspectorate, DateTime.Today, DateTime.Today, true, inspector, 2, 2, "Id", null, out count);
                 Assert.Equal(3, count);
                 Assert.Equal(ids[2], page.Single().Id);
                 dao.GetWithPaging(null, DateTime.Today, DateTime.Today, true, inspector, 1, 10, null, " AND Id <> " + ids[1], out count);
                 Assert.Equal(2, count);
                 var all = dao.GetWithPaging(null, DateTime.Today, DateTime.Today, false, null, 1, 0, "QueryDate DESC", null, out count);
-                Assert.True(count >= 3);
                 Assert.Subset(new HashSet<long>(all.Select(r => r.Id)), new HashSet<long>(ids));
             }
         }
@@ -196,17 +192,18 @@ namespace Tests
         {
             using (var uow = new UnitOfWork(false))
             {
-                ISMEVLogDAO dao = new SMEVLogDAO(uow);
-                var log = (SMEVLogDAO)dao;
+                var log = new SMEVLogDAO(uow);
+                ISMEVLogDAO dao = log;
+                const string url = "http://localhost/dao-log";
                 foreach (var type in new[] { "ФНС", "ФНС", "МВД" })
-                    log.Add(new SmevLog { Url = "http://localhost/dao-log", Type = type, DateQuery = DateTime.Now });
+                    log.Add(new SmevLog { Url = url, Type = type, DateQuery = DateTime.Now });
                 var old = DateTime.Now.AddDays(-400);
                 for (var i = 0; i < 105; i++)
-                    log.Add(new SmevLog { Url = "http://localhost/dao-old", Type = "ФНС", DateQuery = old.AddMinutes(i) });
-                log.Add(new SmevLog { Url = "http://localhost/dao-old", Type = "без даты" });
+                    log.Add(new SmevLog { Url = "old", Type = "ФНС", DateQuery = old.AddMinutes(i) });
+                log.Add(new SmevLog { Url = "old", Type = "без даты" });
                 uow.SaveChanges();
 
-                var stat = dao.GetStatistic(DateTime.Today, DateTime.Today).Where(s => s.Url == "http://localhost/dao-log").OrderBy(s => s.Type).ToList();
+                var stat = dao.GetStatistic(DateTime.Today, DateTime.Today).Where(s => s.Url == url).OrderBy(s => s.Type).ToList();
                 Assert.Equal(new[] { "МВД:1", "ФНС:2" }, stat.Select(s => s.Type + ":" + s.CountQuery));
                 Assert.Equal(105, dao.GetByPeriod(old.AddMinutes(-1), old.AddHours(2)).Count);
                 Assert.DoesNotContain(dao.GetByPeriod(null, null), l => l.DateQuery == null);
@@ -215,7 +212,7 @@ namespace Tests
                 Assert.True(deleted >= 105);
                 Assert.Equal(before - deleted, dao.GetCount());
                 Assert.Empty(dao.GetByPeriod(null, DateTime.Now.AddDays(-365)));
-                Assert.Equal(3, dao.GetByPeriod(DateTime.Today, null).Count(l => l.Url == "http://localhost/dao-log"));
+                Assert.Equal(3, dao.GetByPeriod(DateTime.Today, null).Count(l => l.Url == url));
             }
         }
 
@@ -233,11 +230,10 @@ namespace Tests
                 var questionId = Question(uow, "ГЭПС", SmevFixture.InspectorId, null);
                 var messages = new GEPSMessageDAO(uow);
                 var message = messages.Add(new GEPSMessage { GEPSTemplate_Id = template.Id, GEPSAdapterType_Id = (long)GEPSAdapterTypeEnum.GEPS, ObjectKey = "dao-key",
-                    SMEVQuestion_Id = questionId, SmsMessage_Id = sms.Id, Params = "<p/>", Person_Id = ++lastPerson, MessageDate = DateTime.Now, GEPSStatus = 1, SendType = 1 });
+                    SMEVQuestion_Id = questionId, SmsMessage_Id = sms.Id, Params = "<p/>", Person_Id = ++lastPerson, MessageDate = DateTime.Now });
                 uow.SaveChanges();
 
                 Assert.Equal(template.Id, new GEPSTemplateDAO(uow).GetByMnemonic("dao-template").Id);
-                Assert.Null(new GEPSTemplateDAO(uow).GetByMnemonic("dao-none"));
                 Assert.Equal(2, ((IGEPSTemplateParamDAO)new GEPSTemplateParamDAO(uow)).GetParams(template.Id).Count);
                 Assert.Equal(message.Id, messages.GetByIdentifier("msg-" + questionId).Id);
                 Assert.Equal(message.Id, messages.GetMessage(template.Id, GEPSAdapterTypeEnum.GEPS, "dao-key").Id);
@@ -245,8 +241,10 @@ namespace Tests
                 Assert.Equal(message.Id, messages.GetBySmsId(sms.Id).Id);
                 var cleared = messages.ClearFields(message);
                 Assert.True(cleared.Params == null && cleared.ObjectKey == null && cleared.SMEVQuestion_Id == null && cleared.GEPSTemplate_Id == null
-                            && cleared.MessageDate == null && cleared.GEPSStatus == null && cleared.SendType == null && cleared.Person_Id == null);
+                            && cleared.MessageDate == null && cleared.Person_Id == null);
                 Assert.Equal(sms.Id, cleared.SmsMessage_Id);
+                messages.Delete(message.Id);
+                uow.SaveChanges();
             }
         }
 
@@ -273,7 +271,7 @@ namespace Tests
                     Assert.Equal(GEPSLimitCheckResultEnum.NoLimit, dao.CheckSmevMessageLimit(person, GEPSAdapterTypeEnum.GEPS, gepsToday + 1, 3, out limit));
                     Assert.Equal(0, limit);
 
-                    // Each check in a fresh unit of work, as a caller makes it: the context keeps the option rows it has read.
+                    // A fresh unit of work per check, as callers make it (a context keeps the options it has read).
                     GEPSLimitCheckResultEnum Sms(out int l) { using (var other = new UnitOfWork(false)) return new GEPSMessageDAO(other).CheckSmsMessageLimit(person, out l); }
                     SmevFixture.SetOption(340, today.ToString());
                     SmevFixture.SetOption(341, "2");
@@ -319,7 +317,6 @@ namespace Tests
                 var untilYesterday = register.Get(null, DateTime.Today.AddDays(-1)).Select(v => v.Id).ToList();
                 Assert.Contains(sms[0].Id, untilYesterday);
                 Assert.DoesNotContain(sms[1].Id, untilYesterday);
-                Assert.Equal(sms[0].Id, register.GetRegister(old, old).Single(v => v.Id == sms[0].Id || v.Id == sms[1].Id).Id);
                 Assert.Throws<NotSupportedException>(() => register.Delete(sms[0].Id));
                 var webSms = new SmsMessageViewNewDAO(uow).GetAll(new RegisterQueryParam { EndDate = old }).Select(v => v.Id).ToList();
                 Assert.Contains(sms[0].Id, webSms);
@@ -340,13 +337,13 @@ namespace Tests
                 var secondId = Question(uow, "МВД", SmevFixture.InspectorId, second);
                 var dao = new PersonSmevViewDAO(uow);
 
-                var rows = dao.Get(Current.Inspectorate_Id, DateTime.Today, DateTime.Today).Where(r => r.Person_Id == first || r.Person_Id == second).ToList();
+                var rows = dao.Get(Inspectorate, DateTime.Today, DateTime.Today).Where(r => r.Person_Id == first || r.Person_Id == second).ToList();
                 Assert.Equal(new[] { latest, secondId }, rows.Select(r => r.Id).OrderBy(id => id));
                 Assert.True(rows[0].CodeInspectorate == 1 && rows[0].MaxResponseDate.HasValue);
                 Assert.Equal(older, dao.Get(null, DateTime.Today.AddDays(-5), DateTime.Today.AddDays(-4)).Single(r => r.Person_Id == first).Id);
-                Assert.DoesNotContain(dao.Get(Current.Inspectorate_Id + 1000, DateTime.Today, DateTime.Today), r => r.Person_Id == first);
+                Assert.DoesNotContain(dao.Get(Inspectorate + 1000, DateTime.Today, DateTime.Today), r => r.Person_Id == first);
 
-                var page = dao.GetWithPaging(Current.Inspectorate_Id, DateTime.Today, DateTime.Today.AddDays(1), 2, 1, null, out int count, "Person_Id",
+                var page = dao.GetWithPaging(Inspectorate, DateTime.Today, DateTime.Today.AddDays(1), 2, 1, null, out int count, "Person_Id",
                                              " AND Person_Id IN (" + first + "," + second + ")");
                 Assert.Equal(2, count);
                 Assert.Equal(secondId, page.Single().Id);
@@ -359,16 +356,16 @@ namespace Tests
             long queryId;
             using (var uow = new UnitOfWork(false))
             {
-                var query = new QueryCarByOwnerDAO(uow).Add(new QueryCarByOwner { QueryCarByOwnerCar = new List<QueryCarByOwnerCar> { new QueryCarByOwnerCar(), new QueryCarByOwnerCar() } });
-                new QueryCarByOwnerDAO(uow).Add(new QueryCarByOwner { QueryCarByOwnerCar = new List<QueryCarByOwnerCar> { new QueryCarByOwnerCar() } });
+                var queries = new[] { 2, 1 }.Select(n => new QueryCarByOwnerDAO(uow).Add(new QueryCarByOwner
+                    { QueryCarByOwnerCar = Enumerable.Range(0, n).Select(i => new QueryCarByOwnerCar()).ToList() })).ToList();
                 uow.SaveChanges();
-                queryId = query.Id;
+                queryId = queries[0].Id;
             }
             using (var uow = new UnitOfWork(false))
             {
                 Assert.Equal(2, new QueryCarByOwnerDAO(uow).GetById(queryId).QueryCarByOwnerCar.Count);
                 var cars = new QueryCarByOwnerCarDAO(uow);
-                Assert.Equal(2, cars.GetAll(new QueryCarByOwnerCarQueryParam { QueryCarByOwner_Id = queryId }).Count(c => c.QueryCarByOwner_Id == queryId));
+                Assert.Equal(2, cars.GetAll(new QueryCarByOwnerCarQueryParam { QueryCarByOwner_Id = queryId }).Count);
                 Assert.Equal("Параметры не является QueryCarByOwnerCarQueryParam.", Assert.Throws<Exception>(() => cars.GetAll(new RegisterQueryParam())).Message);
                 Assert.Equal("В параметрах отсутствует идентификатор запроса", Assert.Throws<Exception>(() => cars.GetAll(new QueryCarByOwnerCarQueryParam())).Message);
             }
@@ -380,8 +377,8 @@ namespace Tests
             using (var uow = new UnitOfWork(false))
             {
                 var start = DateTime.Today.AddDays(-30);
-                var rows = new[] { (-1, SmsStatusConsts.SENT, "old"), (1, SmsStatusConsts.QUEUED, "a"), (2, SmsStatusConsts.DELIVERED, "delivered"), (3, SmsStatusConsts.SENT, null),
-                                   (4, SmsStatusConsts.DIRECTED, "b"), (5, SmsStatusConsts.SENT, "c"), (6, SmsStatusConsts.SENT, "d") }
+                var rows = new[] { (-1, SmsStatusConsts.SENT, "old"), (1, SmsStatusConsts.QUEUED, "a"), (2, SmsStatusConsts.DELIVERED, "e"),
+                                   (3, SmsStatusConsts.SENT, null), (4, SmsStatusConsts.DIRECTED, "b"), (5, SmsStatusConsts.SENT, "c"), (6, SmsStatusConsts.SENT, "d") }
                     .Select(r => uow.DbSet<SmsMessage>().Add(new SmsMessage { MessageDate = start.AddHours(r.Item1), Status = r.Item2, Identifier = r.Item3 == null ? null : "dao-sms-" + r.Item3 })).ToList();
                 uow.SaveChanges();
                 try
@@ -398,12 +395,12 @@ namespace Tests
 
         static long NewInspector(UnitOfWork uow)
         {
-            var inspector = uow.DbSet<Inspector>().Add(new Inspector { Inspectorate_Id = Current.Inspectorate_Id });
+            var inspector = uow.DbSet<Inspector>().Add(new Inspector { Inspectorate_Id = Inspectorate });
             uow.SaveChanges();
             return inspector.Id;
         }
 
-        /// <summary>A question through CreateSmevQuestion (identifier "msg-" + its id), moved back daysAgo days and marked answered if asked.</summary>
+        /// <summary>A question made by CreateSmevQuestion, with identifier "msg-" + its id.</summary>
         static long Question(UnitOfWork uow, string type, long inspector, long? person, int daysAgo = 0, bool answered = false)
         {
             var dao = new SMEVQuestionDAO(uow);

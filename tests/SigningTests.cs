@@ -111,7 +111,8 @@ namespace Tests
         static byte[] Der(int tag, params byte[][] parts)
         {
             var body = parts.SelectMany(p => p).ToArray();
-            var length = body.Length < 128 ? new[] { (byte)body.Length } : new byte[] { 0x82, (byte)(body.Length >> 8), (byte)body.Length };
+            var length = body.Length < 128 ? new[] { (byte)body.Length }
+                : body.Length < 256 ? new byte[] { 0x81, (byte)body.Length } : new byte[] { 0x82, (byte)(body.Length >> 8), (byte)body.Length };
             return new[] { (byte)tag }.Concat(length).Concat(body).ToArray();
         }
 

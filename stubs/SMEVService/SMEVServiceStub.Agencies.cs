@@ -5,6 +5,7 @@
 // stores ResultXml = <Response Type="…"> with the query's fields and ResultText = "<Type>: сведения по запросу <fields>",
 // marks it answered and returns its id; an unknown, already answered or other-type question gives 0.
 // Rosreestr: an invalid parameter (RosregisterQueryParam.IsValidate) is refused with a fault carrying its message.
+using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -50,11 +51,11 @@ namespace Stubs
         public long AccreditationRequestSmev3(string number, long? personId, long inspId, bool isDeclaration, string pguId)
             => AgRecord(isDeclaration ? "РОСАККРЕДИТАЦИЯ/Декларация (СМЭВ3)" : "РОСАККРЕДИТАЦИЯ/Сертификат (СМЭВ3)", inspId, personId, pguId, "Number", number);
 
-        public long RequestAdministrativeViolation(bool isUL, long inspId, long? personId, long? operationId, string epguId, System.DateTime? birthdate, string driverLicenseNum, string surname, string firstName, string middleName, string numDoc, string grz, string uniqNumber)
+        public long RequestAdministrativeViolation(bool isUL, long inspId, long? personId, long? operationId, string epguId, DateTime? birthdate, string driverLicenseNum, string surname, string firstName, string middleName, string numDoc, string grz, string uniqNumber)
             => AgRecord("МВД", inspId, personId, epguId, "IsUL", isUL, "OperationId", operationId, "Surname", surname, "FirstName", firstName, "MiddleName", middleName,
                 "BirthDate", birthdate?.ToString("yyyy-MM-dd"), "DriverLicenseNum", driverLicenseNum, "NumDoc", numDoc, "GRZ", grz, "UniqNumber", uniqNumber);
 
-        public long MVDRequestSmev3(long? personId, long inspId, string epguId, string firstName, string surname, string middleName, System.DateTime? birthdate, string driverLicenseNum, string grz)
+        public long MVDRequestSmev3(long? personId, long inspId, string epguId, string firstName, string surname, string middleName, DateTime? birthdate, string driverLicenseNum, string grz)
             => AgRecord("МВД (СМЭВ3)", inspId, personId, epguId, "Surname", surname, "FirstName", firstName, "MiddleName", middleName,
                 "BirthDate", birthdate?.ToString("yyyy-MM-dd"), "DriverLicenseNum", driverLicenseNum, "GRZ", grz);
 
