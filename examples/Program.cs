@@ -36,6 +36,7 @@ public static class Program
                 uow.DbSet<RegionOption>().Add(new RegionOption { Id = id, ValueData = "0" });
             uow.DbSet<RegionOption>().Add(new RegionOption { Id = 68, ValueData = SMEVServiceStub.Address(port) });
             uow.DbSet<RegionOption>().Add(new RegionOption { Id = 221, ValueData = "2" });
+            uow.DbSet<RegionOption>().Add(new RegionOption { Id = 330, ValueData = "" });
             uow.SaveChanges();
             Current.Inspector_Id = inspector.Id;
         }
@@ -50,13 +51,13 @@ public static class Program
         Console.WriteLine("Service version {0}, certificate valid to {1:d}", Current.VersionSMEVService, Current.CertDate);
         var egrul = agent.FNSRequest(true, Current.Inspector_Id, null, null, "2460000001", null, null);
         Console.WriteLine("FNS request: {0} ({1}) -> {2}", egrul.Id, egrul.Type, egrul.ShortResultText);
-        var wrong = agent.FNSRequest(true, Current.Inspector_Id, null, null, "246000000", null, null);
-        Console.WriteLine("FNS request with a 9-digit INN: {0}", wrong.ResultText);
+        try { agent.FNSRequest(true, Current.Inspector_Id, null, null, "246000000", null, null); }
+        catch (ApplicationException e) { Console.WriteLine("FNS request with a 9-digit INN refused: {0}", e.Message); }
         Console.WriteLine("FNS answer received: {0}", agent.FNSResponseSMEV(true, Current.Inspector_Id, null, egrul.SMEVIdentifire, egrul.Id));
         using (var uow = new UnitOfWork(false))
         {
             var dao = new SMEVQuestionDAO(uow);
-            foreach (var q in dao.GetAll(null, DateTime.Today, DateTime.Today, false, null))
+            foreach (var q in dao.GetAll(null, DateTime.Today, DateTime.Today.AddDays(1), false, null))
                 Console.WriteLine("Question {0} of {1:g}: answered {2}", q.Id, q.QueryDate, q.IsGotResult);
             Console.WriteLine("ASUR number: {0}", dao.GetNextAsurNumber(DateTime.Today.Year));
         }
