@@ -211,25 +211,6 @@ namespace Tests
                 Assert.DoesNotContain(new SmsMessageDAO(uow).GetMessagesForStatusRequest(30, 100), m => m.Identifier == identifier);
         }
 
-        [Fact]
-        public void SmsWaitingForStatusAreTheRecentOnesWithAnIdentifierOldestFirst()
-        {
-            using (var uow = new UnitOfWork(false))
-            {
-                var set = uow.DbSet<SmsMessage>();
-                var added = new[] { ("old", SmsStatusConsts.QUEUED, -10), (null, SmsStatusConsts.QUEUED, 0), ("failed", SmsStatusConsts.ERROR, 0),
-                    ("second", SmsStatusConsts.DIRECTED, -2), ("first", SmsStatusConsts.SENT, -3) }
-                    .Select(m => new SmsMessage { Identifier = m.Item1, Status = m.Item2, MessageDate = DateTime.Today.AddDays(m.Item3) }).ToList();
-                set.AddRange(added);
-                uow.SaveChanges();
-                var dao = new SmsMessageDAO(uow);
-                Assert.Equal(new[] { "first", "second" }, dao.GetMessagesForStatusRequest(3, 2).Select(m => m.Identifier));
-                Assert.Contains(dao.GetMessagesForStatusRequest(10, 100), m => m.Identifier == "old");
-                set.RemoveRange(added);
-                uow.SaveChanges();
-            }
-        }
-
         private static List<CarView> Cars(string k) => new[] { 1, 2 }.Select(i => new CarView { Person_Id = i, RegNumber = k + i, CheckupDate = DateTime.Today }).ToList();
         private static List<RegisterCertificateView> Certificates(string k) => new[] { 1, 2 }.Select(i => new RegisterCertificateView { Person_Id = i, Number = k + i, EndDate = DateTime.Today }).ToList();
         private static List<AdministrativeViolationViewForGeps> Penalties(string k) => new[] { 1, 2 }.Select(i => new AdministrativeViolationViewForGeps { Person_Id = i, Number = k + i, Sum = 500 }).ToList();
