@@ -88,10 +88,7 @@ namespace Tests
         [InlineData(SMEVQuestionTypeEnum.UCIPDepartmentSMEV3, null, 0, null, "Подразделения/Снятие (СМЭВ3)")]
         public void LastQuestionOfATypeIsLookedUpUnderTheNameTheOptionsChoose(SMEVQuestionTypeEnum type, bool? isUL, long option, string value, string name)
         {
-            var saved = SmevFixture.GetOption(option);
-            if (option != 0)
-                SmevFixture.SetOption(option, value);
-            try
+            SmevFixture.WithOptions(() =>
             {
                 using (var uow = new UnitOfWork(false))
                 {
@@ -100,12 +97,7 @@ namespace Tests
                     var latest = Question(uow, name, SmevFixture.InspectorId, person);
                     Assert.Equal(latest, new SMEVQuestionDAO(uow).GetLastOnType(type, isUL, person, null, null, false, false)?.Id);
                 }
-            }
-            finally
-            {
-                if (option != 0)
-                    SmevFixture.SetOption(option, saved);
-            }
+            }, option != 0 ? new object[] { option, value } : new object[0]);
         }
 
         [Fact]
@@ -128,17 +120,11 @@ namespace Tests
                 Assert.Equal("Неизвестный тип запроса.", unknown.ResultText);
                 Assert.StartsWith("Ошибка при получение ответа на запрос.", dao.GetLastOnType(SMEVQuestionTypeEnum.ЕГРЮЛ_ЕГРИП, null, person, null, null, false, false).ResultText);
             }
-            var saved = SmevFixture.GetOption(70);
-            SmevFixture.SetOption(70, null);
-            try
+            SmevFixture.WithOptions(() =>
             {
                 using (var uow = new UnitOfWork(false))
                     Assert.Contains("Не задана опция региона 70.", new SMEVQuestionDAO(uow).GetLastOnType(SMEVQuestionTypeEnum.Rosreestr, null, lastPerson, null, null, false, false).ResultText);
-            }
-            finally
-            {
-                SmevFixture.SetOption(70, saved);
-            }
+            }, 70L, null);
         }
 
         [Fact]

@@ -33,15 +33,6 @@ namespace Tests
         }
 
         /// <summary>Runs <paramref name="action"/> with region options set to the values given (id, value, id, value…), then restores them.</summary>
-        static void With(Action action, params object[] options)
-        {
-            var ids = options.Where((o, i) => i % 2 == 0).Cast<long>().ToList();
-            var old = ids.Select(SmevFixture.GetOption).ToList();
-            for (var i = 0; i < ids.Count; i++) SmevFixture.SetOption(ids[i], (string)options[2 * i + 1]);
-            try { action(); }
-            finally { for (var i = 0; i < ids.Count; i++) SmevFixture.SetOption(ids[i], old[i]); }
-        }
-
         static void WithFailedVersionCheck(Action action)
         {
             Current.ValidVersionSMEVService = 99m;
@@ -71,8 +62,8 @@ namespace Tests
             // The look-back: periodInSMEV days, or 365 when it is not a number.
             Assert.Equal(new[] { p[0].Id, p[3].Id }, Ids(agent.RequestPayments(L(payer), null, null, false, null, out var shafl)));
             Assert.Equal("Платежи найдены. Количество платежей 2", shafl.ShortResultText);
-            With(() => Assert.Equal(new[] { p[0].Id }, Ids(agent.RequestPayments(L(payer), null, null, false, null, out _))), 223L, "30");
-            With(() => Assert.Equal(2, agent.RequestPayments(L(payer), null, null, false, null, out _).Count), 223L, "нет");
+            SmevFixture.WithOptions(() => Assert.Equal(new[] { p[0].Id }, Ids(agent.RequestPayments(L(payer), null, null, false, null, out _))), 223L, "30");
+            SmevFixture.WithOptions(() => Assert.Equal(2, agent.RequestPayments(L(payer), null, null, false, null, out _).Count), 223L, "нет");
         }
 
         [Fact]
@@ -86,7 +77,7 @@ namespace Tests
             Assert.Equal("Платежи отсутствую", none.ShortResultText);
 
             // SMEV 3 role version: the question the service stored is returned.
-            With(() =>
+            SmevFixture.WithOptions(() =>
             {
                 Assert.Single(agent.RequestPayments(L(payer), null, 7, false, "pgu-1", out var stored));
                 Assert.True(stored.Id > 0 && stored.IsGotResult);
@@ -125,7 +116,7 @@ namespace Tests
             Assert.Equal(new[] { q[0].Id }, Ids(agent.RequestQuittances(L(payer), 0)));
 
             // A blocked region answers empty.
-            With(() =>
+            SmevFixture.WithOptions(() =>
             {
                 Assert.Empty(agent.RequestQuittances(L(payer), 0));
                 Assert.Empty(agent.RequestQuittances(new DateTime(2002, 3, 1), new DateTime(2002, 3, 31)));
@@ -154,7 +145,7 @@ namespace Tests
             var payer = Id();
             Add(new GISGMPPayment { PayerIdentifier = payer, PaymentDate = DateTime.Today });
             var agent = new SMEVAgent();
-            With(() =>
+            SmevFixture.WithOptions(() =>
             {
                 Assert.Empty(agent.RequestPayments(L(payer), null, null, null, 0, out _));
                 Assert.Contains("ShaflService", Assert.Throws<ApplicationException>(() => agent.RequestCatalog()).Message);
@@ -177,7 +168,7 @@ namespace Tests
             // Region 50 takes RequestCatalog, which has only the locally signed form.
             Assert.Contains("LocalMessageSigning", Assert.Throws<ApplicationException>(() => agent.RequestGISGMPServiceCatalog(50)).Message);
 
-            With(() =>
+            SmevFixture.WithOptions(() =>
             {
                 var blocked = Id();
                 Assert.True(agent.AddServiceCatalog(new List<GISGMPServiceCatalog> { new GISGMPServiceCatalog { Code = blocked } }));
@@ -191,7 +182,7 @@ namespace Tests
         public void ClientSigningOptionReachesTheClientSigner()
         {
             var agent = new SMEVAgent { Thumbprint = null };
-            With(() =>
+            SmevFixture.WithOptions(() =>
             {
                 Assert.Contains("отпечаток", Assert.ThrowsAny<Exception>(() => agent.RequestCatalog()).Message);
                 Assert.Contains("отпечаток", Assert.ThrowsAny<Exception>(() => agent.RequestPayments(L(Id()), null, null, null, 0, out _)).Message);
@@ -220,7 +211,7 @@ namespace Tests
             Assert.Equal(new[] { sent + ": сквитировано" }, agent.RequestChargeQuittanceStatus(charges[0]));
             Assert.Contains("не отправлено", Assert.Throws<ApplicationException>(() => agent.RequestChargeQuittanceStatus(charges[2])).Message);
 
-            With(() =>
+            SmevFixture.WithOptions(() =>
             {
                 Assert.Equal(new[] { -1, -1, -1 }, new[] { agent.RequestCharges(payer), agent.RequestCharges(L(payer)), agent.RequestChargeStatus(L(sent)) });
                 Assert.Empty(agent.RequestChargeQuittanceStatus(charges[0]));

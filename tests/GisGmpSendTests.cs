@@ -38,14 +38,6 @@ namespace Tests
 
         static GISGMPCharge Reload(GISGMPCharge c) => Load<GISGMPCharge>(x => x.Id == c.Id);
 
-        static void With(long option, string value, Action action)
-        {
-            var old = SmevFixture.GetOption(option);
-            SmevFixture.SetOption(option, value);
-            try { action(); }
-            finally { SmevFixture.SetOption(option, old); }
-        }
-
         static void Processing(int seconds, Action action)
         {
             SMEVServiceStub.GisGmpProcessingSeconds = seconds;
@@ -126,7 +118,7 @@ namespace Tests
         [Fact]
         public void SmevThreeRoleVersionHonoursAPackageOnlyOnItsDay()
         {
-            With(221, "3", () =>
+            SmevFixture.WithOptions(() =>
             {
                 var stale = NewCharge(DateTime.Today, "stale", DateTime.Today.AddDays(-1));
                 Assert.False(new SMEVAgent().AddChargeAndSend(stale));
@@ -140,7 +132,7 @@ namespace Tests
                 Assert.Equal(DateTime.Today, undated.ChangeDate.Value.Date);
                 string id;
                 Assert.Equal(Pending, Assert.Throws<ApplicationException>(() => new SMEVAgent().AddCharge(undated, (p, m) => { }, out id)).Message);
-            });
+            }, 221L, "3");
         }
 
         [Fact]
@@ -198,7 +190,7 @@ namespace Tests
             var xml = agent.GetXMLChargeQueryForSign(charge, out packageId);
             Assert.Null(packageId);
             Assert.Contains("Id=\"" + charge.Id + "\"", xml);
-            With(119, "1", () =>
+            SmevFixture.WithOptions(() =>
             {
                 Assert.Contains("не подписано", Assert.ThrowsAny<FaultException>(() => new SMEVAgent().AddCharge(charge, (p, m) => { }, out packageId, xml)).Message);
                 Assert.True(new SMEVAgent().AddCharge(charge, (p, m) => { }, out packageId, Signed(xml)));
@@ -207,16 +199,16 @@ namespace Tests
                 var other = NewCharge(DateTime.Today);
                 Assert.Contains("отпечаток", Assert.Throws<Exception>(() => new SMEVAgent().AddChargeAndSend(other)).Message);
                 Assert.Null(Reload(other).PackageId);
-            });
+            }, 119L, "1");
 
-            With(221, "3", () =>
+            SmevFixture.WithOptions(() =>
             {
                 var smev3 = agent.GetXMLChargeQueryForSign(charge, out packageId);
                 Assert.Contains(packageId, smev3);
                 Assert.True(agent.AddClientSignedChargeSmev3(Signed(smev3), charge));
                 Assert.Equal("ГИС ГМП Начисление", Load<SMEVQuestion>(q => q.SMEVIdentifire == packageId).Type);
                 Assert.Contains("не относится", Assert.ThrowsAny<FaultException>(() => agent.AddClientSignedChargeSmev3(Signed(smev3), NewCharge(DateTime.Today))).Message);
-            });
+            }, 221L, "3");
         }
 
         [Fact]
@@ -233,14 +225,14 @@ namespace Tests
             agent.SendQuittanceWithoutPayments("uin-q2");
             Assert.DoesNotContain("PaymentId", Load<SMEVQuestion>(q => q.GisGmpID == "uin-q2").QueryXML);
 
-            With(70, "1", () =>
+            SmevFixture.WithOptions(() =>
             {
                 agent.SendQuittance("uin-q3", new[] { "pay-3" }, out id);
                 Assert.Null(id);
                 agent.SendAnnulmentQuittance("uin-q3", new string[0]);
                 agent.SendQuittanceWithoutPayments("uin-q3");
                 Assert.Equal(0, Count("uin-q3"));
-            });
+            }, 70L, "1");
         }
 
         [Theory]

@@ -33,12 +33,8 @@ namespace Tests
         /// <summary>Runs <paramref name="send"/> with the service address pointing at a closed loopback port.</summary>
         private static T Unreachable<T>(Action send) where T : Exception
         {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             var saved = Current.AddressSmevService;
-            Current.AddressSmevService = SMEVServiceStub.Address(port);
+            Current.AddressSmevService = SMEVServiceStub.Address(SmevFixture.FreePort());
             try { return Assert.Throws<T>(send); }
             finally { Current.AddressSmevService = saved; }
         }

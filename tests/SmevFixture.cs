@@ -23,10 +23,7 @@ namespace Tests
 
         public SmevFixture()
         {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            Port = FreePort();
             Host = SMEVServiceStub.Start(Port);
             var inspectorate = new Inspectorate { Code = 1, Name = "Инспекция", LongPrintName = "Инспекция Гостехнадзора", INN = "2460000000", KPP = "246001001", OGRN = "1022400000000", PhoneNumber = "+73912000000", Email = "gtn@example.org", TerritoryFSSPCode = "24001" };
             using (var uow = new UnitOfWork(false))
@@ -51,6 +48,26 @@ namespace Tests
             Current.ValidVersionSMEVService = 2.0m;
             Current.VersionSMEVService = 2.15m;
             Current.CertDate = DateTime.Today.AddYears(1);
+        }
+
+        /// <summary>A loopback port that nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>Runs <paramref name="action"/> with region options set (pairs of id, value), then puts them back.</summary>
+        public static void WithOptions(Action action, params object[] options)
+        {
+            var ids = options.Where((o, i) => i % 2 == 0).Cast<long>().ToList();
+            var old = ids.Select(GetOption).ToList();
+            for (var i = 0; i < ids.Count; i++) SetOption(ids[i], (string)options[2 * i + 1]);
+            try { action(); }
+            finally { for (var i = 0; i < ids.Count; i++) SetOption(ids[i], old[i]); }
         }
 
         /// <summary>Sets region option <paramref name="id"/> (null removes it).</summary>
