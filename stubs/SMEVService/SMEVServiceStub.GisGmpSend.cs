@@ -134,10 +134,10 @@ namespace Stubs
         static long? GisGmpQuittance(string type, string chargeId, List<string> paymentIds, long inspId)
         {
             var xml = new XElement("Quittance", new XAttribute("ChargeId", chargeId), paymentIds?.Select(p => new XElement("PaymentId", p)));
+            var id = Record(type, xml.ToString(), "Квитанция " + chargeId, inspId, billId: chargeId);
             using (var uow = new UnitOfWork(false))
             {
-                var dao = new SMEVQuestionDAO(uow);
-                var question = dao.GetById(dao.CreateSmevQuestion(xml.ToString(), Guid.NewGuid().ToString(), null, type, "Квитанция " + chargeId, inspId, null, chargeId));
+                var question = new SMEVQuestionDAO(uow).GetById(id);
                 question.IsGotResult = true;
                 question.ResultText = question.ShortResultText = "Квитанция по начислению " + chargeId + " принята, платежей: " + (paymentIds?.Count ?? 0);
                 uow.SaveChanges();
