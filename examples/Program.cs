@@ -45,6 +45,9 @@ public static class Program
         Current.MachineName = Environment.MachineName;
         Current.NetNumber = "1";
         Current.ValidVersionSMEVService = 2.0m;
+        // A WebBrowser would install its message-loop synchronization context on this thread, which pumps no messages;
+        // Mono's HTTP transport posts the WCF replies there, so calls would hang until their timeout.
+        WindowsFormsSynchronizationContext.AutoInstall = false;
         Current.WebBrowser = new WebBrowser();
 
         var agent = new SMEVAgent();

@@ -204,8 +204,10 @@ namespace Tests
         public void GibddRequestStripsSpacesAndIsAnswered()
         {
             var person = Person("Петров Пётр");
-            var question = agent.AdmViolationRequest(false, 1, person, null, null, new DateTime(1980, 1, 2), "77 АА 123456", "Петров", "Пётр", "Петрович", "45 01 123456", "А123АА77", null);
+            var question = agent.AdmViolationRequest(false, 1, person, 4402, null, new DateTime(1980, 1, 2), "77 АА 123456", "Петров", "Пётр", "Петрович", "45 01 123456", "А123АА77", null);
             Assert.Equal("МВД", question.Type);
+            using (var uow = new UnitOfWork(false))
+                Assert.Equal(question.Id, new SMEVQuestionDAO(uow).GetLastOnType(SMEVQuestionTypeEnum.General_Prosecutor, false, null, 4402, null, false, true).Id);
             Assert.Contains("77АА123456", question.QueryXML);
             Assert.Contains("4501123456", question.QueryXML);
             var smev3 = agent.AdmViolationRequest(false, 1, person, null, null, null, null, "Петров", "Пётр", null, null, "А123АА77", null, true);

@@ -295,6 +295,8 @@ namespace Tests
                 var desktop = new GEPSMessageViewDAO(uow).GetRegister(old, old).Select(v => v.Id).ToList();
                 Assert.Contains(geps[0].Id, desktop);
                 Assert.DoesNotContain(geps[1].Id, desktop);
+                // the members the register DAOs inherit read the views through the model
+                Assert.Equal(old, new GEPSMessageViewDAO(uow).GetById(geps[0].Id).MessageDate);
                 var web = new GEPSMessageWebDAO(uow).GetAll(new RegisterQueryParam { StartDate = DateTime.Today, EndDate = DateTime.Today }).Select(v => v.Id).ToList();
                 Assert.Subset(new HashSet<long>(web), new HashSet<long>(geps.Select(g => g.Id)));
 
@@ -304,6 +306,7 @@ namespace Tests
                 Assert.Contains(sms[0].Id, untilYesterday);
                 Assert.DoesNotContain(sms[1].Id, untilYesterday);
                 Assert.Throws<NotSupportedException>(() => register.Delete(sms[0].Id));
+                Assert.Equal(old, register.GetById(sms[0].Id).MessageDate);
                 var webSms = new SmsMessageViewNewDAO(uow).GetAll(new RegisterQueryParam { EndDate = old }).Select(v => v.Id).ToList();
                 Assert.Contains(sms[0].Id, webSms);
                 Assert.DoesNotContain(sms[1].Id, webSms);

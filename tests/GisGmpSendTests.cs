@@ -52,7 +52,8 @@ namespace Tests
         {
             var charge = NewCharge(DateTime.Today);
             var called = new List<string>();
-            Assert.False(new SMEVAgent().AddCharge(charge, called.Add));
+            // SMEV 2: a package still in processing is kept and polled on the next call
+            Processing(3600, () => Assert.False(new SMEVAgent().AddCharge(charge, called.Add)));
             var sent = Reload(charge);
             Assert.False(sent.IsSended);
             Assert.Equal(DateTime.Today, sent.PackageDate.Value.Date);
@@ -73,7 +74,7 @@ namespace Tests
         public void RejectedChargeClearsItsPackageAndThrowsTheRegistryText()
         {
             var charge = NewCharge(null);
-            Assert.False(new SMEVAgent().AddChargeAndSend(charge));
+            Processing(3600, () => Assert.False(new SMEVAgent().AddChargeAndSend(charge)));
             Assert.NotNull(Reload(charge).PackageId);
             var error = Assert.Throws<ApplicationException>(() => new SMEVAgent().AddChargeAndSend(charge));
             Assert.Contains("не указана дата начисления", error.Message);
@@ -120,12 +121,16 @@ namespace Tests
         {
             SmevFixture.WithOptions(() =>
             {
+                // a package of another day is dropped: the charge is sent anew and decided on arrival
                 var stale = NewCharge(DateTime.Today, "stale", DateTime.Today.AddDays(-1));
-                Assert.False(new SMEVAgent().AddChargeAndSend(stale));
-                var resent = Reload(stale);
-                Assert.NotEqual("stale", resent.PackageId);
-                Assert.Equal(DateTime.Today, resent.PackageDate.Value.Date);
-                Assert.Equal(Pending, Assert.Throws<ApplicationException>(() => new SMEVAgent().AddChargeAndSend(stale)).Message);
+                var called = new List<string>();
+                Assert.True(new SMEVAgent().AddChargeAndSend(stale, called.Add));
+                Assert.True(Reload(stale).IsSended);
+                Assert.Null(Reload(stale).PackageId);
+                Assert.Equal(new[] { stale.PguId }, called);
+                var rejected = NewCharge(null);
+                Assert.Contains("не указана дата начисления", Assert.ThrowsAny<FaultException>(() => new SMEVAgent().AddChargeAndSend(rejected)).Message);
+                Assert.False(Reload(rejected).IsSended);
 
                 var undated = NewCharge(null, "today", DateTime.Now);
                 Assert.Throws<ApplicationException>(() => new SMEVAgent().AddChargeAndSend(undated));
@@ -140,8 +145,8 @@ namespace Tests
         {
             var charge = NewCharge(DateTime.Today);
             var progress = new List<int>();
-            string packageId;
-            Assert.False(new SMEVAgent().AddCharge(charge, (p, m) => progress.Add(p), out packageId));
+            string packageId = null;
+            Processing(3600, () => Assert.False(new SMEVAgent().AddCharge(charge, (p, m) => progress.Add(p), out packageId)));
             Assert.Equal(new[] { 0, 100 }, new[] { progress.First(), progress.Last() });
             Assert.Equal(Reload(charge).PackageId, packageId);
             progress.Clear();
@@ -173,7 +178,7 @@ namespace Tests
             try
             {
                 var charge = NewCharge(DateTime.Today);
-                Assert.False(new SMEVAgent().AddChargeKrasn(charge));
+                Processing(3600, () => Assert.False(new SMEVAgent().AddChargeKrasn(charge)));
                 Assert.Equal(24, Current.RegionCode);
                 Assert.True(new SMEVAgent().AddChargeKrasn(charge));
                 Assert.True(Reload(charge).IsSended);

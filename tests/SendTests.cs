@@ -70,6 +70,8 @@ namespace Tests
             Assert.Equal(new[] { "a.pdf", "b.pdf" }, Questions(nameof(SMEVServiceStub.SendAnnotation)).Select(q => q.Question));
 
             Assert.True(agent.SendSMSStatusMessage(new EPGUStatementStatusForSMSDTO { PguId = "pgu-16", Phone = "+79000000016", Text = "done" }));
+            var sms = Questions(nameof(SMEVServiceStub.SendSms)).Last();
+            Assert.Equal(new[] { "pgu-16", "+79000000016", "done" }, new[] { sms.PguId, Arg(sms, "phone"), Arg(sms, "text") });
             Assert.False(agent.SendSMSStatusMessage(new EPGUStatementStatusForSMSDTO { PguId = "pgu-16", Phone = " ", Text = "done" }));
             // a message the service does not send comes back as null
             Assert.Null(agent.SendMessageEPGUSmev3(new MessageDTO { Text = "none" }));
@@ -122,13 +124,14 @@ namespace Tests
         {
             var (zip, code) = Document("act.pdf", new byte[] { 9 });
             var entries = Unzip(zip);
-            Assert.Equal(new[] { "act.pdf", "act.pdf.annotation.sig", "req_" + code + ".xml" }, entries.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "act.pdf", "act.pdf.sig", "req_" + code + ".xml" }, entries.Keys.OrderBy(k => k));
             Assert.Equal(new byte[] { 1, 2, 3 }, entries["act.pdf"]);
             var list = AppliedDocuments(entries["req_" + code + ".xml"]);
             // no signature: the annotation takes number 2, none is skipped
             Assert.Equal(new[] { "1", "2" }, list.Select(d => d.Element("Number").Value));
             Assert.Equal("application/pdf", list[0].Element(Rev + "Type").Value);
             Assert.Equal("act.pdf", list[0].Element(Rev + "URL").Value);
+            Assert.Equal(new byte[] { 9 }, entries[list[1].Element(Rev + "URL").Value]);
         }
 
         [Fact]
@@ -192,6 +195,7 @@ namespace Tests
         {
             var agent = new SMEVAgent();
             var identifier = agent.SendSms("+79000000020", "code");
+            Assert.Equal(new[] { "+79000000020", "code" }, new[] { "phone", "text" }.Select(n => Arg(Questions(nameof(SMEVServiceStub.SendSms)).Last(), n)));
             Assert.Equal(SmsStatusConsts.QUEUED, Sms(identifier).Status);
             int waiting;
             using (var uow = new UnitOfWork(false))
@@ -270,7 +274,7 @@ namespace Tests
         {
             var agent = new SMEVAgent();
             var url = agent.SudirGetAuthorizationUrl("http://127.0.0.1/back?x=1");
-            Assert.StartsWith(System.Configuration.ConfigurationManager.AppSettings["SudirAuthorizationUrl"], url);
+            Assert.StartsWith("http://127.0.0.1/", url);
             Assert.EndsWith("redirect_uri=" + Uri.EscapeDataString("http://127.0.0.1/back?x=1"), url);
 
             var inspector = agent.SudirAuthorizeInspector(SmevFixture.InspectorId.ToString(), "http://127.0.0.1/back");

@@ -77,6 +77,8 @@ namespace Tests
             var certificate = MakeCertificate(Gost256);
             Change(StoreLocation.LocalMachine, s => s.Add(certificate));
             var browser = Current.WebBrowser;
+            // Keep the WebBrowser's synchronization context off this pool thread: later tests on it make WCF calls.
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             Current.WebBrowser = new WebBrowser();
             try
             {

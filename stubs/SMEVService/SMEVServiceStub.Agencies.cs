@@ -1,6 +1,7 @@
 // Stand-in's agency requests: FNS (EGRUL/EGRIP), federal licence, accreditation, GIBDD (MVD), FNS divisions, RSA, Rosreestr.
 // Rule: a request is recorded as a waiting SMEVQuestion whose QueryXML (<Query Type="…">) holds the request's non-empty
 // arguments, whose Question lists them ("Name=value; …") and whose Type is the name the library looks for; its id is returned.
+// A GIBDD request also stores its operation id on the question (Operation_Id), where the library looks it up.
 // The agency is not rebuilt: an answer operation takes the waiting question of its types (by queryId, else by SMEV id),
 // stores ResultXml = <Response Type="…"> with the query's fields and ResultText = "<Type>: сведения по запросу <fields>",
 // marks it answered and returns its id; an unknown, already answered or other-type question gives 0.
@@ -52,8 +53,16 @@ namespace Stubs
             => AgRecord(isDeclaration ? "РОСАККРЕДИТАЦИЯ/Декларация (СМЭВ3)" : "РОСАККРЕДИТАЦИЯ/Сертификат (СМЭВ3)", inspId, personId, pguId, "Number", number);
 
         public long RequestAdministrativeViolation(bool isUL, long inspId, long? personId, long? operationId, string epguId, DateTime? birthdate, string driverLicenseNum, string surname, string firstName, string middleName, string numDoc, string grz, string uniqNumber)
-            => AgRecord("МВД", inspId, personId, epguId, "IsUL", isUL, "OperationId", operationId, "Surname", surname, "FirstName", firstName, "MiddleName", middleName,
+        {
+            long id = AgRecord("МВД", inspId, personId, epguId, "IsUL", isUL, "OperationId", operationId, "Surname", surname, "FirstName", firstName, "MiddleName", middleName,
                 "BirthDate", birthdate?.ToString("yyyy-MM-dd"), "DriverLicenseNum", driverLicenseNum, "NumDoc", numDoc, "GRZ", grz, "UniqNumber", uniqNumber);
+            using (var uow = new UnitOfWork(false))
+            {
+                new SMEVQuestionDAO(uow).GetById(id).Operation_Id = operationId;
+                uow.SaveChangesWithoutCheck();
+            }
+            return id;
+        }
 
         public long MVDRequestSmev3(long? personId, long inspId, string epguId, string firstName, string surname, string middleName, DateTime? birthdate, string driverLicenseNum, string grz)
             => AgRecord("МВД (СМЭВ3)", inspId, personId, epguId, "Surname", surname, "FirstName", firstName, "MiddleName", middleName,

@@ -5,6 +5,8 @@
 // - The registry decides a package GisGmpProcessingSeconds after it arrived (setting SMEVServiceGisGmpProcessingSeconds,
 //   default 0: the first check decides). A check before then answers "Обработка начисления еще НЕ ЗАВЕРШЕНА".
 // - A charge without its date (ChangeDate) is rejected with "... не указана дата начисления"; any other is accepted (null).
+// - AddCharge (unsigned): with processing time 0 the registry decides on arrival: an accepted charge answers null, a
+//   rejected one is refused with the rejection text; above 0 it answers the package id, to be checked later.
 // - A refund becomes a package of type "ГИС ГМП Возврат": when the registry decides at once it is accepted and null is
 //   returned, otherwise its package id.
 // - Quittances and annulments are recorded as answered SMEVQuestions and their ids returned.
@@ -36,7 +38,16 @@ namespace Stubs
             return GisGmpChargeXml(charge, packageId);
         }
 
-        public string AddCharge(GISGMPCharge charge) => GisGmpAddPackage(Guid.NewGuid().ToString(), GisGmpChargeXml(charge, null));
+        public string AddCharge(GISGMPCharge charge)
+        {
+            var packageId = GisGmpAddPackage(Guid.NewGuid().ToString(), GisGmpChargeXml(charge, null));
+            if (GisGmpProcessingSeconds > 0)
+                return packageId;
+            var error = CheckPackage(packageId);
+            if (error != null)
+                throw new FaultException(error);
+            return null;
+        }
 
         public string AddClientSignedCharge(string signedXml, long chargeId) => GisGmpAddPackage(Guid.NewGuid().ToString(), GisGmpSignedCharge(signedXml, chargeId));
 

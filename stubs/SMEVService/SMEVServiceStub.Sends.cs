@@ -4,11 +4,12 @@
 //   from that record: its id, the count of what it recorded, or a status text naming it; a portal message without PguId
 //   is not sent (null); SendStatements sends one statement per portal id given a status (SetStatusMQ/SetStatusAttractionMQ)
 //   since fromDate; SendOdopmData sends one data set per inspectorate;
-// - SMS: SendSms stores an SmsMessage (new Identifier, QUEUED) and answers its Identifier, a blank phone is refused;
+// - SMS: SendSms records the phone and text (and the PguId of a status SMS), stores an SmsMessage (new Identifier, QUEUED)
+//   and answers its Identifier, a blank phone is refused;
 //   SmsRequestStatus moves each waiting message one step on (QUEUED -> SENT -> DIRECTED -> DELIVERED) and answers the count;
 // - GEPS: one GEPSMessage per item, with the template whose Mnemonic is the operation's name (none: refused); an item already
 //   sent with that template (same ObjectKey) is not sent again; answers how many were sent;
-// - SUDIR: the authorisation URL is appSettings "SudirAuthorizationUrl" with the redirect URI; a code is an inspector's Id;
+// - SUDIR: the authorisation URL is the setting SudirAuthorizationUrl with the redirect URI; a code is an inspector's Id;
 //   ESIA: the signature is the SHA-256 hash of the message.
 using System;
 using System.Collections.Generic;
@@ -78,7 +79,7 @@ namespace Stubs
         public bool SendSMSStatusMessage(EPGUStatementStatusForSMSDTO dto)
         {
             if (string.IsNullOrWhiteSpace(dto?.Phone)) return false;
-            SendSms(dto.Phone, dto.Text);
+            SmsSend(dto.Phone, dto.Text, dto.PguId);
             return true;
         }
 
@@ -114,9 +115,12 @@ namespace Stubs
             return inspectorates.Count;
         }
 
-        public string SendSms(string phone, string text)
+        public string SendSms(string phone, string text) => SmsSend(phone, text, null);
+
+        private static string SmsSend(string phone, string text, string pguId)
         {
             if (string.IsNullOrWhiteSpace(phone)) throw new FaultException("Не указан номер телефона.");
+            Record(nameof(SendSms), SendsXml("sms", "phone", phone, "text", text), text, null, null, pguId);
             using (var uow = new UnitOfWork(false))
             {
                 var sms = uow.DbSet<SmsMessage>().Add(new SmsMessage { Identifier = Guid.NewGuid().ToString(), Status = SmsStatusConsts.QUEUED, MessageDate = DateTime.Now });
@@ -188,8 +192,7 @@ namespace Stubs
 
         public string SudirGetAuthorizationUrl(string redirectUri)
         {
-            var url = ConfigurationManager.AppSettings["SudirAuthorizationUrl"];
-            if (string.IsNullOrWhiteSpace(url)) throw new FaultException("Не задан адрес авторизации СУДИР (SudirAuthorizationUrl).");
+            var url = SudirAuthorizationUrl;
             return url + (url.Contains("?") ? "&" : "?") + "response_type=code&redirect_uri=" + Uri.EscapeDataString(redirectUri ?? "");
         }
 

@@ -19,6 +19,8 @@ namespace Stubs
         public static string ServiceVersion = ConfigurationManager.AppSettings["SMEVServiceVersion"] ?? "2.15";
         public static string CertDate = ConfigurationManager.AppSettings["SMEVServiceCertDate"] ?? DateTime.Today.AddYears(1).ToString("dd.MM.yyyy");
         public static string FSSPServiceVersion = ConfigurationManager.AppSettings["SMEVServiceFSSPVersion"] ?? "1.0";
+        /// <summary>Адрес авторизации СУДИР (настройка заглушки).</summary>
+        public static string SudirAuthorizationUrl = ConfigurationManager.AppSettings["SudirAuthorizationUrl"] ?? "http://127.0.0.1/sudir/oauth/authorize";
 
         /// <summary>Открывает сервис на 127.0.0.1:port; адрес клиента — Address(port).</summary>
         public static ServiceHost Start(int port)

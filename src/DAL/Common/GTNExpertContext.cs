@@ -47,6 +47,8 @@ namespace IS.GTNExpert.DAL.Common
             modelBuilder.Entity<Option>();
             modelBuilder.Entity<NetMachine>();
             modelBuilder.Entity<SmevLog>();
+            modelBuilder.Entity<GEPSMessageView>().ToTable("vwGEPSMessage");
+            modelBuilder.Entity<SmsMessageView>().ToTable("vwSmsMessage");
         }
     }
 }
