@@ -13,7 +13,6 @@
 //   ESIA: the signature is the SHA-256 hash of the message.
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Linq;
 using System.Security.Cryptography;
 using System.ServiceModel;
