@@ -195,7 +195,8 @@ namespace Tests
         {
             var agent = new SMEVAgent();
             var identifier = agent.SendSms("+79000000020", "code");
-            Assert.Equal(new[] { "+79000000020", "code" }, new[] { "phone", "text" }.Select(n => Arg(Questions(nameof(SMEVServiceStub.SendSms)).Last(), n)));
+            var sent = Questions(nameof(SMEVServiceStub.SendSms)).Last();
+            Assert.Equal(new[] { "+79000000020", "code" }, new[] { Arg(sent, "phone"), Arg(sent, "text") });
             Assert.Equal(SmsStatusConsts.QUEUED, Sms(identifier).Status);
             int waiting;
             using (var uow = new UnitOfWork(false))
