@@ -18,8 +18,8 @@ namespace IS.GTNExpert.DAL.SMEV
                     {
                         year = Int32.Parse(x[0]);
                         number = Int32.Parse(x[1]);
+                        return true;
                     }
-                    return true;
                 }
                 return false;
             }

@@ -102,7 +102,8 @@ namespace IS.GTNExpert.DAL.SMEV
 
 
 
-            int countTask = DbSetView.Where(x => x.MessageDate >= startOfDay && x.MessageDate <= endOfDay)
+            int countTask = DbSetView.Where(x => x.GEPSAdapterType_Id == (long)GEPSAdapterTypeEnum.Sms
+                                                 && x.MessageDate >= startOfDay && x.MessageDate <= endOfDay)
                                       .Count();
             if (countTask >= gsmMaxMessagePerDay)
             {
@@ -110,7 +111,8 @@ namespace IS.GTNExpert.DAL.SMEV
                 return GEPSLimitCheckResultEnum.GlobalLimit;
             }
 
-            int countTaskPerson = DbSetView.Where(x => x.MessageDate >= startOfDay && x.MessageDate <= endOfDay
+            int countTaskPerson = DbSetView.Where(x => x.GEPSAdapterType_Id == (long)GEPSAdapterTypeEnum.Sms
+                                                       && x.MessageDate >= startOfDay && x.MessageDate <= endOfDay
                                                        && x.Person_Id == person_Id)
                                             .Count();
             if (countTaskPerson >= gsmMaxMessagePerPersonPerDay)

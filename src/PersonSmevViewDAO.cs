@@ -24,6 +24,8 @@ namespace IS.GTNExpert.DAL.SMEV
 
         public List<PersonSmevView> GetWithPaging(long? inspectorate_Id, DateTime beginDate, DateTime endDate, int page, int limit, string sort, out int count, string defaultSort, string search)
         {
+            beginDate = beginDate.StartOfDay();
+            endDate = endDate.EndOfDay();
             string query = "SELECT * FROM fnGetLastSMEVResult({0},{1},{2})";
             if (!string.IsNullOrWhiteSpace(search)) query += " Where 1=1 " + search;
 

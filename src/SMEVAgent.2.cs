@@ -534,6 +534,7 @@ namespace IS.GTNExpert.DAL.SMEV
                     // request.
                     if (!withLocalSigned)
                     {
+                        client.Close();
                         throw new ApplicationException("Вызов метода запрещен без LocalMessageSigning");
                     }
                     else

@@ -151,7 +151,7 @@ namespace IS.GTNExpert.DAL.SMEV
 					}
 					else
 						result = workWithSMEV.RequestPaymentsOnListIdentifire(out questionId, payerIdentifiers, beginDate,
-							inspectorId != null ? inspectorId : IS.GTNExpert.Platform.DAL.Common.Current.Inspector_Id, epguId, person_Id).ToList();
+							inspectorId ?? inspector_Id ?? IS.GTNExpert.Platform.DAL.Common.Current.Inspector_Id, epguId, person_Id).ToList();
 
 					// The stored question is loaded only when the version check returns true and
 					// the service returned an id. In every other case a summary is built from the

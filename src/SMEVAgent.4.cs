@@ -398,6 +398,7 @@ namespace IS.GTNExpert.DAL.SMEV
                 }
 
                 var responseRosregister = smevSoapClient.SendRosregisterQuery(queryParam);
+                smevSoapClient.Close();
 
                 return true;
             }

@@ -124,7 +124,10 @@ namespace IS.GTNExpert.DAL.SMEV
                             return false;
                     }
                     else
+                    {
+                        smev.Close();
                         throw new ApplicationException("Дождитесь окончания обработки начисления");
+                    }
                 }
                 else
                 {
@@ -229,10 +232,11 @@ namespace IS.GTNExpert.DAL.SMEV
                             unitOfWork.SaveChanges();
                             return false;
                         }
-                        // Role-version mode with signing: the package id is stored without a date,
-                        // so the same-day check on the next call treats it as expired.
+                        // Role-version mode with signing: the package id is stored with the send
+                        // time, so the same-day check on the next call waits for it.
                         gisgmpCharge2.IsSended = false;
                         gisgmpCharge2.PackageId = packageId;
+                        gisgmpCharge2.PackageDate = DateTime.Now;
                         unitOfWork.SaveChanges();
                         return false;
                     }
@@ -345,7 +349,10 @@ namespace IS.GTNExpert.DAL.SMEV
                             return false;
                     }
                     else
+                    {
+                        smev.Close();
                         throw new ApplicationException("Дождитесь окончания обработки начисления");
+                    }
                 }
                 else
                 {

@@ -82,7 +82,10 @@ namespace IS.GTNExpert.DAL.SMEV
                     SMEVService_Address = (new RegionOptionDAO(uow)).Get(RegionOptionConsts.SMEVAddress).ValueData; /*68*/
                 else
                     SMEVService_Address = Current.AddressSmevService;
-                return new SMEVServiceClient(_nameEndPoint, SMEVService_Address).SignEsiaMessage(message);
+                SMEVServiceClient proxy = new SMEVServiceClient(_nameEndPoint, SMEVService_Address);
+                var result = proxy.SignEsiaMessage(message);
+                proxy.Close();
+                return result;
             }
         }
 
@@ -110,6 +113,7 @@ namespace IS.GTNExpert.DAL.SMEV
                     xml = proxy.GetChargeMessageForAdd(charge);
                 else
                     xml = proxy.GetChargeMessageForAddSmev3(out packageId, charge);
+                proxy.Close();
                 return xml;
             }
         }
@@ -130,6 +134,7 @@ namespace IS.GTNExpert.DAL.SMEV
                     SMEVService_Address = Current.AddressSmevService;
                 SMEVServiceClient proxy = new SMEVServiceClient(_nameEndPoint, SMEVService_Address);
                 proxy.AddClientSignedChargeSmev3(signedXml, charge);
+                proxy.Close();
                 return true;
             }
         }
@@ -482,8 +487,11 @@ namespace IS.GTNExpert.DAL.SMEV
                 else
                     SMEVService_Address = Current.AddressSmevService;
 
-                return new SMEVServiceClient(_nameEndPoint, SMEVService_Address).FSSPRequest(
+                SMEVServiceClient proxy = new SMEVServiceClient(_nameEndPoint, SMEVService_Address);
+                var result = proxy.FSSPRequest(
                     administrativeViolation_id, Current.Inspector_Id, fssp_ReceiverBankName, fssp_ReceiverBik, fssp_ReceiverBankNumber);
+                proxy.Close();
+                return result;
             }
         }
 
@@ -505,9 +513,12 @@ namespace IS.GTNExpert.DAL.SMEV
                 else
                     SMEVService_Address = Current.AddressSmevService;
 
-                return new SMEVServiceClient(_nameEndPoint, SMEVService_Address).FSSPRequestCancel( 
+                SMEVServiceClient proxy = new SMEVServiceClient(_nameEndPoint, SMEVService_Address);
+                var result = proxy.FSSPRequestCancel( 
                     FSSPRequestService_Id, Current.Inspector_Id, 
                     string.Empty  , string.Empty, type);
+                proxy.Close();
+                return result;
             }
         }
 
@@ -579,6 +590,7 @@ namespace IS.GTNExpert.DAL.SMEV
                 
                 var result = proxy.FSSPRequestMain(archive, archiveName, "ИД", fileNumber, fileTypeCode,
                     fssp_receiverdepartment, fileCopiesCount, model.ExternalKey, inspector_Id);
+                proxy.Close();
 
                 model.StatusType = FSSPRequestServiceConsts.SendToFssp;
                 model.MessageId = result;

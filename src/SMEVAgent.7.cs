@@ -311,13 +311,13 @@ namespace IS.GTNExpert.DAL.SMEV
           XElement CodeDocumentAnnotation = new XElement("CodeDocument", "notification_refusal_accept_documents");
 
           XElement NameAnnotation =
-            new XElement(XName.Get("Name", revNs.ToString()), filename + ".sig");
+            new XElement(XName.Get("Name", revNs.ToString()), filename + ".annotation.sig");
 
           XElement NumberAnnotation =
             new XElement("Number", i++);
 
           XElement URLAnnotation =
-            new XElement(XName.Get("URL", revNs.ToString()), filename + ".sig");
+            new XElement(XName.Get("URL", revNs.ToString()), filename + ".annotation.sig");
 
           XElement TypeAnnotation =
             new XElement(XName.Get("Type", revNs.ToString()), "application/octet-stream");

@@ -8,6 +8,7 @@ namespace IS.GTNExpert.DAL.SMEV
     using System.Collections.Generic;
     using System.Globalization;
     using System.Linq;
+    using System.ServiceModel;
     using System.Xml;
     using Common;
     using SMEVServiceGISGMPInfo = IS.GTNExpert.Platform.DAL.Common.SMEVServiceReference.SMEVServiceGISGMPInfo;
@@ -18,14 +19,16 @@ namespace IS.GTNExpert.DAL.SMEV
         private long? netMachineId;
 
         /// <summary>
-        /// Each read of this property while the backing field is null opens a UnitOfWork and builds
-        /// a client. An address set in Current takes precedence over region option 68.
+        /// The client is built once and kept until it is closed or faulted, so the reads that
+        /// make a call and the one that closes it share one client. An address set in Current
+        /// takes precedence over region option 68.
         /// </summary>
         private SMEVServiceClient smevServiceClient
         {
             get
             {
-                if (this._smevServiceClient == null)
+                if (this._smevServiceClient == null || this._smevServiceClient.State == CommunicationState.Closed
+                    || this._smevServiceClient.State == CommunicationState.Faulted)
                 {
                     using (var UnitOfWork = new UnitOfWork(false))
                     {
@@ -39,7 +42,7 @@ namespace IS.GTNExpert.DAL.SMEV
                             smevServiceAddress = Current.AddressSmevService;
                         }
 
-                        return new SMEVServiceClient(_nameEndPoint, smevServiceAddress);
+                        this._smevServiceClient = new SMEVServiceClient(_nameEndPoint, smevServiceAddress);
                     }
                 }
 
@@ -436,6 +439,7 @@ namespace IS.GTNExpert.DAL.SMEV
                 var client = new SMEVServiceClient(_nameEndPoint, smevServiceAddress);
 
                 var smevQuestionId = client.GetFNSResponse(isUL, inspector_Id, person_Id, querySmev_Id, query_Id);
+                client.Close();
                 if (smevQuestionId > 0)
                 {
                     result = true;
@@ -461,6 +465,7 @@ namespace IS.GTNExpert.DAL.SMEV
                 var client = new SMEVServiceClient(_nameEndPoint, smevServiceAddress);
 
                 var smevQuestionId = client.GetFNSFullResponse(isUL, inspector_Id, person_Id, querySmev_Id, query_Id);
+                client.Close();
                 if (smevQuestionId > 0)
                 {
                     result = true;
@@ -542,6 +547,7 @@ namespace IS.GTNExpert.DAL.SMEV
                 var client = new SMEVServiceClient(_nameEndPoint, smevServiceAddress);
 
                 var smevQuestionId = client.GetAdministrativeViolationResponse(isUL, inspector_Id, person_Id, querySmev_Id, query_Id);
+                client.Close();
                 if (smevQuestionId > 0)
                 {
                     result = true;
@@ -758,9 +764,7 @@ namespace IS.GTNExpert.DAL.SMEV
                     var client = new SMEVServiceClient(_nameEndPoint, smevServiceAddress);
 
 
-                    // The status time sent is the client's current time. The statusDate argument
-                    // is not passed to the service.
-                    var result = client.SetStatusEPGUSmev3(pguId, inspectorName, comment, DateTime.Now, statusCode, inspectorateCode);
+                    var result = client.SetStatusEPGUSmev3(pguId, inspectorName, comment, statusDate, statusCode, inspectorateCode);
 
                     client.Close();
                     return result;

@@ -351,7 +351,7 @@ namespace IS.GTNExpert.DAL.SMEV
 
         public List<SMEVQuestion> GetListIsNotGotResult()
         {
-            return _unitOfWork.ExecuteQuery<SMEVQuestion>("SELECT * FROM SMEVQuestionSet WHERE TYPE ={0} OR TYPE = {1}", "ГИС ГМП Платежи(Авто)", "ГИС ГМП Квитанции(Авто)").ToList();
+            return _unitOfWork.ExecuteQuery<SMEVQuestion>("SELECT * FROM SMEVQuestionSet WHERE (TYPE ={0} OR TYPE = {1}) AND IsGotResult=0", "ГИС ГМП Платежи(Авто)", "ГИС ГМП Квитанции(Авто)").ToList();
         }
 
         public List<string> GetAllGisGmpListIsNotGotResult()

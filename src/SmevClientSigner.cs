@@ -55,7 +55,7 @@ namespace IS.GTNExpert.DAL.SMEV
 
                 while (Current.WebBrowser.IsBusy)
                 {
-                    System.Threading.Thread.Sleep(100);
+                    Application.DoEvents();
                 }
 
                 dynamic res = null;
@@ -123,7 +123,7 @@ namespace IS.GTNExpert.DAL.SMEV
 
                 while (Current.WebBrowser.IsBusy)
                 {
-                    System.Threading.Thread.Sleep(100);
+                    Application.DoEvents();
                 }
 
                 dynamic res = Current.WebBrowser.Document.InvokeScript("signCadesBes", new object[] { content, thumbprint });

@@ -38,29 +38,30 @@ namespace IS.GTNExpert.DAL.SMEV
                     throw new ApplicationException("Метод GetAlgorithm. Не указан certificate.");
                 }
 
-                if (certificate.SignatureAlgorithm == null)
+                if (certificate.PublicKey.Oid == null)
                 {
-                    throw new ApplicationException("Метод GetAlgorithm. Не указан certificate.SignatureAlgorithm.");
+                    throw new ApplicationException("Метод GetAlgorithm. Не указан certificate.PublicKey.Oid.");
                 }
 
-                // OIDs are compared as exact strings, and a certificate signed with any algorithm
-                // not checked here is rejected by the exception below.
-                if (certificate.SignatureAlgorithm.Value == "1.2.643.7.1.1.3.2")
+                // The algorithm follows the certificate's key, not the issuer's signature. OIDs are
+                // compared as exact strings, and a key of any algorithm not checked here is
+                // rejected by the exception below.
+                if (certificate.PublicKey.Oid.Value == "1.2.643.7.1.1.1.1")
                 {
                     return Gost2012_256;
                 }
                 
-                if (certificate.SignatureAlgorithm.Value == "1.2.643.7.1.1.3.3")
+                if (certificate.PublicKey.Oid.Value == "1.2.643.7.1.1.1.2")
                 {
                     return Gost2012_512;
                 }
 
-                if (certificate.SignatureAlgorithm.Value == "1.2.643.2.2.3")
+                if (certificate.PublicKey.Oid.Value == "1.2.643.2.2.19")
                 {
                     return Gost2001;
                 }
 
-                throw new ApplicationException($"Неизвестный алгоритм ЭЦП: {certificate.SignatureAlgorithm.Value}");
+                throw new ApplicationException($"Неизвестный алгоритм ЭЦП: {certificate.PublicKey.Oid.Value}");
             }
             catch (Exception ex)
             {

@@ -43,6 +43,7 @@ namespace Tests
                 using (var uow = new UnitOfWork(false))
                     Assert.Equal("Ошибка при получении номера АСУР!", Assert.Throws<ApplicationException>(() => new SMEVQuestionDAO(uow).GetNextAsurNumber(2025)).Message);
                 Assert.Equal("2025-x", SmevFixture.GetOption(330));
+                Assert.False(new AsurNumber().Parse("2025"));
             }
             finally
             {
@@ -147,6 +148,12 @@ namespace Tests
                 Assert.Equal("Количество запросов в обработке. Платежи: необработанных запросов нет", dao.GISGMPPaymentQueryForInspector(NewInspector(uow)));
                 dao.DeleteAutoGisGmpRequest("ГИС ГМП Квитанции (тест)", false);
                 Assert.Equal(2, dao.GetCountQueryGisGmpRequest("ГИС ГМП", inspector));
+
+                var waiting = Question(uow, "ГИС ГМП Платежи(Авто)", inspector, null);
+                var answered = Question(uow, "ГИС ГМП Квитанции(Авто)", inspector, null, answered: true);
+                var unanswered = new SMEVQuestionDAO(uow).GetListIsNotGotResult().Select(q => q.Id).ToList();
+                Assert.Contains(waiting, unanswered);
+                Assert.DoesNotContain(answered, unanswered);
             }
         }
 
@@ -241,14 +248,14 @@ namespace Tests
             using (var uow = new UnitOfWork(false))
             {
                 long person = ++lastPerson;
-                var added = new[] { 0, 0, -1 }.Select(day => uow.DbSet<GEPSMessage>().Add(new GEPSMessage
-                    { GEPSAdapterType_Id = (long)GEPSAdapterTypeEnum.GEPS, Person_Id = person, MessageDate = DateTime.Now.AddDays(day) })).ToList();
+                var added = new[] { 0, 0, -1 }.SelectMany(day => new[] { GEPSAdapterTypeEnum.GEPS, GEPSAdapterTypeEnum.Sms }.Select(type => uow.DbSet<GEPSMessage>().Add(new GEPSMessage
+                    { GEPSAdapterType_Id = (long)type, Person_Id = person, MessageDate = DateTime.Now.AddDays(day) }))).ToList();
                 uow.SaveChanges();
                 try
                 {
                     var dao = new GEPSMessageDAO(uow);
                     var midnight = DateTime.Today;
-                    int today = uow.DbSet<GEPSMessage>().Count(m => m.MessageDate >= midnight), gepsToday = uow.DbSet<GEPSMessage>()
+                    int smsToday = uow.DbSet<GEPSMessage>().Count(m => m.GEPSAdapterType_Id == (long)GEPSAdapterTypeEnum.Sms && m.MessageDate >= midnight), gepsToday = uow.DbSet<GEPSMessage>()
                         .Count(m => m.GEPSAdapterType_Id == (long)GEPSAdapterTypeEnum.GEPS && m.MessageDate >= midnight);
                     Assert.Equal(GEPSLimitCheckResultEnum.GlobalLimit, dao.CheckSmevMessageLimit(person, GEPSAdapterTypeEnum.GEPS, gepsToday, 10, out int limit));
                     Assert.Equal(gepsToday, limit);
@@ -259,11 +266,11 @@ namespace Tests
 
                     // A fresh unit of work per check, as callers make it (a context keeps the options it has read).
                     GEPSLimitCheckResultEnum Sms(out int l) { using (var other = new UnitOfWork(false)) return new GEPSMessageDAO(other).CheckSmsMessageLimit(person, out l); }
-                    SmevFixture.SetOption(340, today.ToString());
+                    SmevFixture.SetOption(340, smsToday.ToString());
                     SmevFixture.SetOption(341, "2");
                     Assert.Equal(GEPSLimitCheckResultEnum.GlobalLimit, Sms(out limit));
-                    Assert.Equal(today, limit);
-                    SmevFixture.SetOption(340, (today + 1).ToString());
+                    Assert.Equal(smsToday, limit);
+                    SmevFixture.SetOption(340, (smsToday + 1).ToString());
                     Assert.Equal(GEPSLimitCheckResultEnum.PersonLimit, Sms(out limit));
                     SmevFixture.SetOption(341, "3");
                     Assert.Equal(GEPSLimitCheckResultEnum.NoLimit, Sms(out limit));
@@ -332,7 +339,7 @@ namespace Tests
                 Assert.Equal(older, dao.Get(null, DateTime.Today.AddDays(-5), DateTime.Today.AddDays(-4)).Single(r => r.Person_Id == first).Id);
                 Assert.DoesNotContain(dao.Get(Inspectorate + 1000, DateTime.Today, DateTime.Today), r => r.Person_Id == first);
 
-                var page = dao.GetWithPaging(Inspectorate, DateTime.Today, DateTime.Today.AddDays(1), 2, 1, null, out int count, "Person_Id",
+                var page = dao.GetWithPaging(Inspectorate, DateTime.Today, DateTime.Today, 2, 1, null, out int count, "Person_Id",
                                              " AND Person_Id IN (" + first + "," + second + ")");
                 Assert.Equal(2, count);
                 Assert.Equal(secondId, page.Single().Id);

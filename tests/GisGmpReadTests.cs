@@ -79,9 +79,9 @@ namespace Tests
             // SMEV 3 role version: the question the service stored is returned.
             SmevFixture.WithOptions(() =>
             {
-                Assert.Single(agent.RequestPayments(L(payer), null, 7, false, "pgu-1", out var stored));
+                Assert.Single(agent.RequestPayments(L(payer), 5, 7, false, "pgu-1", out var stored));
                 Assert.True(stored.Id > 0 && stored.IsGotResult);
-                Assert.Equal(("ГИС ГМП Платежи", 7L, "pgu-1", SmevFixture.InspectorId), (stored.Type, stored.Person_Id.Value, stored.PguId, stored.Inspector_Id.Value));
+                Assert.Equal(("ГИС ГМП Платежи", 7L, "pgu-1", 5L), (stored.Type, stored.Person_Id.Value, stored.PguId, stored.Inspector_Id.Value));
                 Assert.Equal("ГИС ГМП Платежи: найдено 1", stored.ResultText);
             }, 221L, "3");
 

@@ -137,6 +137,14 @@ namespace Tests
                 Assert.Equal(DateTime.Today, undated.ChangeDate.Value.Date);
                 string id;
                 Assert.Equal(Pending, Assert.Throws<ApplicationException>(() => new SMEVAgent().AddCharge(undated, (p, m) => { }, out id)).Message);
+
+                // with option 119 the package is kept with its day, so the same-day call waits instead of sending again
+                var signed = NewCharge(DateTime.Today);
+                SmevFixture.WithOptions(() => Processing(3600, () =>
+                {
+                    Assert.False(new SMEVAgent().AddChargeAndSend(signed));
+                    Assert.Equal(Pending, Assert.Throws<ApplicationException>(() => new SMEVAgent().AddChargeAndSend(signed)).Message);
+                }), 119L, "1");
             }, 221L, "3");
         }
 

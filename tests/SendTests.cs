@@ -52,8 +52,7 @@ namespace Tests
             var text = agent.SetStatusEPGUSmev3("pgu-16", "Ivanov", "done", new DateTime(2001, 1, 1), 5, 1);
             var status = Questions(nameof(SMEVServiceStub.SetStatusEPGUSmev3)).Last();
             Assert.Contains(status.Id.ToString(), text);
-            // the status date sent is the client's time, not the argument
-            Assert.Equal(DateTime.Today, DateTime.Parse(Arg(status, "statusDate")).Date);
+            Assert.Equal(new DateTime(2001, 1, 1), DateTime.Parse(Arg(status, "statusDate")).Date);
 
             agent.SetStatusPaidSamaraRegion("pgu-16");
             Assert.Equal("pgu-16", Questions(nameof(SMEVServiceStub.StatusRefreshChargeExternal)).Last().PguId);
@@ -124,7 +123,7 @@ namespace Tests
         {
             var (zip, code) = Document("act.pdf", new byte[] { 9 });
             var entries = Unzip(zip);
-            Assert.Equal(new[] { "act.pdf", "act.pdf.sig", "req_" + code + ".xml" }, entries.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "act.pdf", "act.pdf.annotation.sig", "req_" + code + ".xml" }, entries.Keys.OrderBy(k => k));
             Assert.Equal(new byte[] { 1, 2, 3 }, entries["act.pdf"]);
             var list = AppliedDocuments(entries["req_" + code + ".xml"]);
             // no signature: the annotation takes number 2, none is skipped

@@ -11,32 +11,30 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Job 28: certificate look-up, its signature algorithm, and client-side signing as far as the browser.</summary>
+    /// <summary>Job 28: certificate look-up, the signature algorithm of its key, and client-side signing as far as the browser.</summary>
     [Collection(SmevCollection.Name)]
     public class SigningTests
     {
-        const string Gost256 = "1.2.643.7.1.1.3.2";
+        const string Gost256 = "1.2.643.7.1.1.1.1";
 
-        public SigningTests(SmevFixture fixture)
-        {
-            Stubs.GostOids.Register();
-        }
+        public SigningTests(SmevFixture fixture) { }
 
+        // each key is issued under a GOST 2012-256 signature: the key, not the issuer, decides
         [Theory]
-        [InlineData("1.2.643.2.2.3", "http://www.w3.org/2001/04/xmldsig-more#gostr34102001-gostr3411")]
+        [InlineData("1.2.643.2.2.19", "http://www.w3.org/2001/04/xmldsig-more#gostr34102001-gostr3411")]
         [InlineData(Gost256, "urn:ietf:params:xml:ns:cpxmlsec:algorithms:gostr34102012-gostr34112012-256")]
-        [InlineData("1.2.643.7.1.1.3.3", "urn:ietf:params:xml:ns:cpxmlsec:algorithms:gostr34102012-gostr34112012-512")]
-        public void GostCertificateMapsToItsAlgorithmUri(string oid, string uri)
+        [InlineData("1.2.643.7.1.1.1.2", "urn:ietf:params:xml:ns:cpxmlsec:algorithms:gostr34102012-gostr34112012-512")]
+        public void GostCertificateMapsToItsAlgorithmUri(string keyOid, string uri)
         {
-            Assert.Equal(uri, SmevUtils.GetAlgorithm(MakeCertificate(oid)));
+            Assert.Equal(uri, SmevUtils.GetAlgorithm(MakeCertificate(keyOid)));
         }
 
         [Fact]
         public void OtherAlgorithmAndNoCertificateAreRefused()
         {
-            var other = Assert.Throws<ApplicationException>(() => SmevUtils.GetAlgorithm(MakeCertificate("1.2.840.113549.1.1.11")));
+            var other = Assert.Throws<ApplicationException>(() => SmevUtils.GetAlgorithm(MakeCertificate("1.2.840.113549.1.1.1")));
             Assert.Equal("Ошибка при получении алгоритма подписи.", other.Message);
-            Assert.Equal("Неизвестный алгоритм ЭЦП: 1.2.840.113549.1.1.11", other.InnerException.Message);
+            Assert.Equal("Неизвестный алгоритм ЭЦП: 1.2.840.113549.1.1.1", other.InnerException.Message);
             Assert.Contains("Не указан certificate.", Assert.Throws<ApplicationException>(() => SmevUtils.GetAlgorithm(null)).InnerException.Message);
         }
 
@@ -119,15 +117,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// A self-issued X.509 v3 certificate with a GOST 2012 key, signed (in form only) by the algorithm oid, with a
+        /// A self-issued X.509 v3 certificate with a key of the algorithm keyOid, signed (in form only) by GOST 2012-256, with a
         /// subject key identifier (Mono's store names its files by it when it has no hash for the algorithm).
         /// </summary>
-        static X509Certificate2 MakeCertificate(string oid)
+        static X509Certificate2 MakeCertificate(string keyOid)
         {
             var id = Guid.NewGuid().ToByteArray();
-            var algorithm = Der(0x30, CryptoConfig.EncodeOID(oid));
-            var name = Der(0x30, Der(0x31, Der(0x30, CryptoConfig.EncodeOID("2.5.4.3"), Der(0x0C, Encoding.UTF8.GetBytes("Тест " + oid)))));
-            var key = Der(0x30, Der(0x30, CryptoConfig.EncodeOID("1.2.643.7.1.1.1.1"), Der(0x30, CryptoConfig.EncodeOID("1.2.643.2.2.35.1"), CryptoConfig.EncodeOID("1.2.643.7.1.1.2.2"))),
+            var algorithm = Der(0x30, CryptoConfig.EncodeOID("1.2.643.7.1.1.3.2"));
+            var name = Der(0x30, Der(0x31, Der(0x30, CryptoConfig.EncodeOID("2.5.4.3"), Der(0x0C, Encoding.UTF8.GetBytes("Тест " + keyOid)))));
+            var key = Der(0x30, Der(0x30, CryptoConfig.EncodeOID(keyOid), Der(0x30, CryptoConfig.EncodeOID("1.2.643.2.2.35.1"), CryptoConfig.EncodeOID("1.2.643.7.1.1.2.2"))),
                           Der(0x03, new byte[1], Der(0x04, new byte[64])));
             var validity = Der(0x30, Der(0x17, Encoding.ASCII.GetBytes("200101000000Z")), Der(0x17, Encoding.ASCII.GetBytes("401231000000Z")));
             var extensions = Der(0xA3, Der(0x30, Der(0x30, CryptoConfig.EncodeOID("2.5.29.14"), Der(0x04, Der(0x04, id)))));

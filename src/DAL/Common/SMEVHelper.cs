@@ -14,7 +14,7 @@ namespace IS.GTNExpert.DAL.Common
         /// <summary>
         /// Zip-архив: файл (file.Name), при isSgn — его откреплённая подпись CAdES-BES (file.Name + ".sig"),
         /// описание "req_{requestCode}.xml", при signXml — его подпись (".xml.sig"), при withAnnotation — аннотация
-        /// файла, если она есть (под именем из описания: file.Name + ".sig"). Подписи делаются сертификатом thumbprint на клиенте.
+        /// файла, если она есть (под именем из описания: file.Name + ".annotation.sig"). Подписи делаются сертификатом thumbprint на клиенте.
         /// requestCode — новый код запроса (Guid).
         /// </summary>
         public static byte[] CreateZipFileWithSigner(EPGUStatementStatusFile file, byte[] xml, bool isSgn, string thumbprint,
@@ -39,7 +39,7 @@ namespace IS.GTNExpert.DAL.Common
                     }
                     if (withAnnotation && file.Annotation != null)
                     {
-                        AddEntry(zip, file.Name + ".sig", file.Annotation);
+                        AddEntry(zip, file.Name + ".annotation.sig", file.Annotation);
                     }
                 }
                 return ms.ToArray();
